@@ -80,9 +80,7 @@ namespace BrareRex
             // LocalMachine scope ties the file to this machine, so a copy on another computer will
             // not decrypt.
             byte[] encryptedContents = ProtectedData.Protect(GetBytes(configContents.ToString()), OptionalEntropy, DataProtectionScope.LocalMachine);
-            // OpenWrite does not truncate, so if the new content is shorter than the old file,
-            // stale trailing bytes remain and decryption then fails.
-            using (FileStream fileStream = configFile.OpenWrite())
+            using (FileStream fileStream = configFile.Open(FileMode.Create))
             {
                 fileStream.Write(encryptedContents, 0, encryptedContents.Length);
             }
@@ -338,9 +336,7 @@ namespace BrareRex
 
         public UploadConfiguration[] GetUploadToolConfiguration()
         {
-            // This uses the field, not the property, so it is null unless TabularDataServiceClient
-            // or CheckVersion was accessed first.
-            return this.tabularDataServiceClient.GetUploadToolConfiguration();
+            return this.TabularDataServiceClient.GetUploadToolConfiguration();
         }
 
         #region IDisposable Members

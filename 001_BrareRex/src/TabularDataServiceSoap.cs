@@ -27,6 +27,48 @@ namespace BrareRex {
             this.binaryTabularData = binaryTabularData;
         }
     }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="AddTabularDataImportFileResponse", WrapperNamespace="http://namespace.valvovo.nl/Insight/TabularData/", IsWrapped=true)]
+    public partial class AddTabularDataImportFileResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://namespace.valvovo.nl/Insight/TabularData/", Order=0)]
+        public System.Guid AddTabularDataImportFileResult;
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30319.1")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://namespace.valvovo.nl/Insight/TabularData/")]
+    public partial class UploadConfiguration {
+        
+        private string localFilePathField;
+        
+        private System.Guid templateIdentifierField;
+        
+        [System.Xml.Serialization.XmlElementAttribute(Order=0)]
+        public string LocalFilePath {
+            get {
+                return this.localFilePathField;
+            }
+            set {
+                this.localFilePathField = value;
+            }
+        }
+        
+        [System.Xml.Serialization.XmlElementAttribute(Order=1)]
+        public System.Guid TemplateIdentifier {
+            get {
+                return this.templateIdentifierField;
+            }
+            set {
+                this.templateIdentifierField = value;
+            }
+        }
+    }
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://namespace.valvovo.nl/Insight/TabularData/", ConfigurationName="ITabularDataServiceSoap")]

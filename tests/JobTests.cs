@@ -106,7 +106,7 @@ namespace Tests
             using (var server = new UploadServer(1, data))
             using (var config = Settings(server, UploadServer.Password))
             {
-                config.Url = server.Url + "?dns=test";
+                config.Url = server.Url.TrimEnd('/') + "?dns=test";
                 Assert.Equal(ValvovoStatus.Success, config.LoginUserPassword());
 
                 var item = config.GetUploadToolConfiguration().Single();

@@ -8,7 +8,8 @@ using System.Net.Sockets;
 namespace Tests
 {
     /// <summary>
-    /// Runs stubs/UploadServer under mono on a free 127.0.0.1 port, with one template per listed file.
+    /// Runs stubs/UploadServer under mono on a free 127.0.0.1 port, below the path /app/, with one
+    /// template per listed file.
     /// </summary>
     sealed class UploadServer : IDisposable
     {
@@ -23,10 +24,10 @@ namespace Tests
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            Url = "http://127.0.0.1:" + port + "/";
+            Url = "http://127.0.0.1:" + port + "/app/";
             UploadFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             var uploadList = string.Join(" ", files.Select(file => "\"" + Guid.NewGuid() + "=" + file + "\""));
-            process = Start("UploadServer.exe", string.Join(" ", port, Username, Password, "\"" + UploadFolder + "\"", serviceVersion, uploadList));
+            process = Start("UploadServer.exe", string.Join(" ", port + "/app", Username, Password, "\"" + UploadFolder + "\"", serviceVersion, uploadList));
             process.StandardOutput.ReadLine();
         }
 

@@ -263,9 +263,9 @@ namespace BrareRex
                 CookieContainer = CookieManagerMessageInspector.Instance.SharedCookieContainer
             };
             var client = new HttpClient(handler);
-            // The base ends in "/" only when there is no query string, since otherwise relative
-            // "api/login" replaces the last path segment.
-            client.BaseAddress = new Uri(this.Url);
+            // The base is the URL without its query string and ending in "/", as for the SOAP
+            // endpoints, so that relative "api/login" is added to its path.
+            client.BaseAddress = GetEndPointAddress(string.Empty).Uri;
             client.DefaultRequestHeaders.Accept.Clear();
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
@@ -298,12 +298,15 @@ namespace BrareRex
         {
             // .Result blocks the caller until the response arrives. Only the status code is
             // checked; the body is ignored.
-            var result = GetClient().PostAsync("api/login",
+            using (var client = GetClient())
+            using (var result = client.PostAsync("api/login",
                 new StringContent(JsonConvert.SerializeObject(new { username = Username, password = Password, dns = Dns }),
-                System.Text.Encoding.UTF8, "application/json")).Result;
-            if (result.IsSuccessStatusCode)
+                System.Text.Encoding.UTF8, "application/json")).Result)
             {
-                return 1;
+                if (result.IsSuccessStatusCode)
+                {
+                    return 1;
+                }
             }
             return 0;
         }
@@ -352,8 +355,15 @@ namespace BrareRex
             {
                 if (this.tabularDataServiceClient != null)
                 {
-                    // Close can throw if the channel is faulted.
-                    this.tabularDataServiceClient.Close();
+                    // Close throws on a faulted channel, which can only be aborted.
+                    if (this.tabularDataServiceClient.State == CommunicationState.Faulted)
+                    {
+                        this.tabularDataServiceClient.Abort();
+                    }
+                    else
+                    {
+                        this.tabularDataServiceClient.Close();
+                    }
                 }
             }
         }

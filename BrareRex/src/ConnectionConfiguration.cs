@@ -305,7 +305,7 @@ namespace BrareRex
             {
                 if (result.IsSuccessStatusCode)
                 {
-                    return 1;
+                    return ValvovoStatus.Success;
                 }
             }
             return 0;
